@@ -22,12 +22,13 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length == 0)
+            string command = line.Trim();
+            if (command.Length == 0)
             {
                 continue;
             }
-            Console.WriteLine("> " + line.Trim());
-            Execute(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            Console.WriteLine("> " + command);
+            Execute(command.Split(' ', StringSplitOptions.RemoveEmptyEntries));
             Engine.Run(1f);
             PrintScreen();
         }

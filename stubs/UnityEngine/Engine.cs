@@ -45,7 +45,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Physics.Step();
 
-            List<MonoBehaviour> behaviours = Behaviours().ToList();
+            List<MonoBehaviour> behaviours = Active<MonoBehaviour>().ToList();
             foreach (MonoBehaviour mb in behaviours.Where(b => !b.started))
             {
                 mb.started = true;
@@ -114,9 +114,12 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours()
+        /// <summary>
+        /// Components of type T on the objects active in the scene
+        /// </summary>
+        internal static IEnumerable<T> Active<T>() where T : Component
         {
-            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>());
+            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>());
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace UnityEngine
         /// </summary>
         public static T FindObjectOfType<T>() where T : Component
         {
-            return Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+            return Engine.Active<T>().FirstOrDefault();
         }
     }
 

@@ -42,8 +42,8 @@ namespace UnityEngine
         /// </summary>
         internal static void Step()
         {
-            List<BoxCollider> colliders = Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<BoxCollider>()).Where(c => c != null).ToList();
-            foreach (Rigidbody body in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Rigidbody>()).Where(b => b != null && !b.isKinematic).ToList())
+            List<BoxCollider> colliders = Engine.Active<BoxCollider>().ToList();
+            foreach (Rigidbody body in Engine.Active<Rigidbody>().Where(b => !b.isKinematic).ToList())
             {
                 // Falls again once what held it is destroyed or hidden
                 if (body.restingOn != null && !colliders.Contains(body.restingOn))

@@ -822,8 +822,8 @@ public class GameManager : MonoBehaviour
     public int UniqueRandomTaskId(int max, string tasks)
     {
         int prevTask = UnityEngine.Random.Range(0, max); ;
-        // Matches the id followed by a comma, which only appears for entries before the last one.
-        while (tasks.Contains(prevTask + ","))
+        // Matches the whole id between commas, so "1" is not found inside "11,".
+        while (("," + tasks).Contains("," + prevTask + ","))
         {
             prevTask = UnityEngine.Random.Range(0, max);
         }
@@ -1026,14 +1026,14 @@ public class GameManager : MonoBehaviour
             string[] curUpdatedTasks = updatedTasksStr.Split(',');
 
             // Update available trees
-            string availTasksLocal = tasksAll + ",";
+            string availTasksLocal = "," + tasksAll + ",";
             for (int i = 0; i < curUpdatedTasks.Length; i++)
             {
-                // Each id is removed together with a trailing comma so "1," does not remove part
-                // of "11,".
-                availTasksLocal = availTasksLocal.Replace(curUpdatedTasks[i] + ",", string.Empty);
+                // Each id is removed together with the commas around it so "1" does not remove
+                // part of "11".
+                availTasksLocal = availTasksLocal.Replace("," + curUpdatedTasks[i] + ",", ",");
             }
-            availTasksLocal = availTasksLocal.TrimEnd(',');
+            availTasksLocal = availTasksLocal.Trim(',');
             string[] updatedAvailTrees = availTasksLocal.Split(',');
 
             // Get one of the updated trees

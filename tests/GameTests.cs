@@ -211,6 +211,30 @@ public class GameTests
     }
 
     [Fact]
+    public void ClaimTellsTwoDigitTreesFromOneDigitTrees()
+    {
+        GameManager gm = Load();
+        // Twelve trees, of which 0, 10 and 11 are open; the slots show 11, 0 and 10
+        gm.taskList = Enumerable.Range(0, 12).Select(i => new GameManager.TaskList
+        {
+            taskName = "tree" + i,
+            treeCompleted = i > 0 && i < 10,
+            tasks = new[] { "first", "second" }.Select(n => new GameManager.TaskList.Task { displayName = n + " " + i, goalValue = 1 }).ToArray(),
+        }).ToArray();
+        gm.taskList[11].tasks[0].active = true;
+        PlayerPrefsEncrypted.SetEncryptedValue("Current_Tasks", "11,0,10");
+
+        // Tree 11 is the only one left for slot 0, and gives its next task
+        gm.SkipTask(0);
+        gm.ClaimTask(0);
+        Assert.Equal("11,0,10", PlayerPrefsEncrypted.GetDecryptedValue("Current_Tasks"));
+        Assert.Equal("second 11", gm.taskDisplay[0].taskTextLabel.text);
+
+        // Tree 1 can still be picked beside tree 11
+        Assert.Contains(1, Enumerable.Range(0, 300).Select(_ => gm.UniqueRandomTaskId(12, "11,")));
+    }
+
+    [Fact]
     public void RewardedVideoPaysFiftyToNinetyNineCoins()
     {
         GameManager gm = Load();

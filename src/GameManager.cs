@@ -821,11 +821,11 @@ public class GameManager : MonoBehaviour
     /// <returns>Returns unique id</returns>
     public int UniqueRandomTaskId(int max, string tasks)
     {
-        int prevTask = UnityEngine.Random.Range(0, max); ;
+        int prevTask = Random.Range(0, max);
         // Matches the whole id between commas, so "1" is not found inside "11,".
         while (("," + tasks).Contains("," + prevTask + ","))
         {
-            prevTask = UnityEngine.Random.Range(0, max);
+            prevTask = Random.Range(0, max);
         }
         return prevTask;
     }
@@ -1037,7 +1037,7 @@ public class GameManager : MonoBehaviour
             string[] updatedAvailTrees = availTasksLocal.Split(',');
 
             // Get one of the updated trees
-            int modTasksSel = UnityEngine.Random.Range(0, updatedAvailTrees.Length); ;
+            int modTasksSel = Random.Range(0, updatedAvailTrees.Length);
             int modTasksInt = int.Parse(updatedAvailTrees[modTasksSel]);
 
             // Select tree

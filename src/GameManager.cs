@@ -821,13 +821,13 @@ public class GameManager : MonoBehaviour
     /// <returns>Returns unique id</returns>
     public int UniqueRandomTaskId(int max, string tasks)
     {
-        int prevTask = Random.Range(0, max);
+        int taskId = Random.Range(0, max);
         // Matches the whole id between commas, so "1" is not found inside "11,".
-        while (("," + tasks).Contains("," + prevTask + ","))
+        while (("," + tasks).Contains("," + taskId + ","))
         {
-            prevTask = Random.Range(0, max);
+            taskId = Random.Range(0, max);
         }
-        return prevTask;
+        return taskId;
     }
 
     /// <summary>
@@ -958,8 +958,8 @@ public class GameManager : MonoBehaviour
     /// Add new random task when completed
     /// </summary>
     /// <param name="curTasks">Current tasks</param>
-    /// <param name="newTaskId">Current task id which needs replaced</param>
-    private void AddNewRandomTask(string[] curTasks, int newTaskId)
+    /// <param name="slotId">Slot of the current task which needs replaced</param>
+    private void AddNewRandomTask(string[] curTasks, int slotId)
     {
         // Get empty trees
         string tasksAll = ReturnAwailableTrees();
@@ -973,20 +973,20 @@ public class GameManager : MonoBehaviour
             // string itself.
             if (tasksAll.Length <= 0)
             {
-                SetNewTaskSave(curTasks, newTaskId, "full");
+                SetNewTaskSave(curTasks, slotId, "full");
                 Debug.Log("All tasks has been completed!");
                 allTasksCompleted.SetActive(true);
             }
             else
             {
                 // Current tree ID
-                int loccurrTask = int.Parse(curTasks[newTaskId]); // Get value from curTasks by newTaskId
+                int curTreeId = int.Parse(curTasks[slotId]); // Get value from curTasks by slotId
 
                 // Get task in same type of group (tree)
                 int availableTask = -999;
-                for (int i = 0; i < taskList[loccurrTask].tasks.Length; i++)
+                for (int i = 0; i < taskList[curTreeId].tasks.Length; i++)
                 {
-                    if (!taskList[loccurrTask].tasks[i].completed && !taskList[loccurrTask].tasks[i].active && !taskList[loccurrTask].tasks[i].claimed && taskList[loccurrTask].tasks[i].progress == 0)
+                    if (!taskList[curTreeId].tasks[i].completed && !taskList[curTreeId].tasks[i].active && !taskList[curTreeId].tasks[i].claimed && taskList[curTreeId].tasks[i].progress == 0)
                     {
 
                         availableTask = i;
@@ -996,12 +996,12 @@ public class GameManager : MonoBehaviour
 
                 if (availableTask == -999)
                 {
-                    SetNewTaskSave(curTasks, newTaskId, "full");
+                    SetNewTaskSave(curTasks, slotId, "full");
                 }
                 else
                 {
-                    SetActiveTask(loccurrTask, availableTask);
-                    SetNewTaskSave(curTasks, newTaskId, loccurrTask.ToString());
+                    SetActiveTask(curTreeId, availableTask);
+                    SetNewTaskSave(curTasks, slotId, curTreeId.ToString());
                 }
             }
         }
@@ -1011,7 +1011,7 @@ public class GameManager : MonoBehaviour
             string updatedTasksStr = string.Empty;
             for (int i = 0; i < curTasks.Length; i++)
             {
-                if (i == newTaskId)
+                if (i == slotId)
                 {
                     // The claimed slot is replaced by a marker so its tree stays a candidate while
                     // the two other slots are excluded.
@@ -1037,15 +1037,15 @@ public class GameManager : MonoBehaviour
             string[] updatedAvailTrees = availTasksLocal.Split(',');
 
             // Get one of the updated trees
-            int modTasksSel = Random.Range(0, updatedAvailTrees.Length);
-            int modTasksInt = int.Parse(updatedAvailTrees[modTasksSel]);
+            int treeIndex = Random.Range(0, updatedAvailTrees.Length);
+            int newTreeId = int.Parse(updatedAvailTrees[treeIndex]);
 
             // Select tree
             int availableTask = 0;
             // If every task in the chosen tree is already in use, this falls back to index 0.
-            for (int i = 0; i < taskList[modTasksInt].tasks.Length; i++)
+            for (int i = 0; i < taskList[newTreeId].tasks.Length; i++)
             {
-                if (!taskList[modTasksInt].tasks[i].completed && !taskList[modTasksInt].tasks[i].active && !taskList[modTasksInt].tasks[i].claimed && taskList[modTasksInt].tasks[i].progress == 0)
+                if (!taskList[newTreeId].tasks[i].completed && !taskList[newTreeId].tasks[i].active && !taskList[newTreeId].tasks[i].claimed && taskList[newTreeId].tasks[i].progress == 0)
                 {
 
                     availableTask = i;
@@ -1053,8 +1053,8 @@ public class GameManager : MonoBehaviour
                 }
             }
 
-            SetActiveTask(modTasksInt, availableTask); // Set active task
-            SetNewTaskSave(curTasks, newTaskId, modTasksInt.ToString());
+            SetActiveTask(newTreeId, availableTask); // Set active task
+            SetNewTaskSave(curTasks, slotId, newTreeId.ToString());
         }
     }
 
@@ -1062,20 +1062,20 @@ public class GameManager : MonoBehaviour
     /// Save new task updated
     /// </summary>
     /// <param name="curTasks">Currents tasks</param>
-    /// <param name="newTaskId">Task id to replace</param>
+    /// <param name="slotId">Slot of the task to replace</param>
     /// <param name="newVal">New value to replace with</param>
-    private void SetNewTaskSave(string[] curTasks, int newTaskId, string newVal)
+    private void SetNewTaskSave(string[] curTasks, int slotId, string newVal)
     {
         // The array passed in is changed in place before it is written back.
-        curTasks[newTaskId] = newVal;
-        string creCurTasks = string.Empty;
+        curTasks[slotId] = newVal;
+        string tasks = string.Empty;
         for (int i = 0; i < curTasks.Length; i++)
         {
-            creCurTasks += curTasks[i] + ",";
+            tasks += curTasks[i] + ",";
         }
-        creCurTasks = creCurTasks.TrimEnd(',');
+        tasks = tasks.TrimEnd(',');
 
-        PlayerPrefsEncrypted.SetEncryptedValue("Current_Tasks", creCurTasks);
+        PlayerPrefsEncrypted.SetEncryptedValue("Current_Tasks", tasks);
     }
 
     /// <summary>
@@ -1119,18 +1119,18 @@ public class GameManager : MonoBehaviour
             // Tree flags are stored as "true" or "false", and each task as
             // "active|completed|claimed|progress" under a key built from its display name, so
             // display names must be unique.
-            string treeSaveProgr = taskList[i].treeCompleted.ToString().ToLower();
-            string taskTreeNm = "tree_" + taskList[i].taskName.ToLower();
-            PlayerPrefsEncrypted.SetEncryptedValue(taskTreeNm, treeSaveProgr);
+            string treeCompleted = taskList[i].treeCompleted.ToString().ToLower();
+            string treeKey = "tree_" + taskList[i].taskName.ToLower();
+            PlayerPrefsEncrypted.SetEncryptedValue(treeKey, treeCompleted);
             for (int k = 0; k < taskList[i].tasks.Length; k++)
             {
                 // Saave
-                string tasknName = taskList[i].tasks[k].displayName;
+                string taskName = taskList[i].tasks[k].displayName;
                 string active = taskList[i].tasks[k].active.ToString();
                 string completed = taskList[i].tasks[k].completed.ToString();
                 string claimed = taskList[i].tasks[k].claimed.ToString();
                 int progress = taskList[i].tasks[k].progress;
-                string tasknNmFormated = "task_" + tasknName.Replace(" ", "_").ToLower();
+                string taskKey = "task_" + taskName.Replace(" ", "_").ToLower();
                 string taskData = active + "|" + completed  + "|" + claimed + "|" + progress;
 
                 // Shows the badge whenever a task is finished and not yet claimed.
@@ -1140,7 +1140,7 @@ public class GameManager : MonoBehaviour
                 }
 
                 // Save task
-                PlayerPrefsEncrypted.SetEncryptedValue(tasknNmFormated, taskData);
+                PlayerPrefsEncrypted.SetEncryptedValue(taskKey, taskData);
             }
         }
     }
@@ -1163,8 +1163,8 @@ public class GameManager : MonoBehaviour
         Debug.Log("LOADING TASKS DATA");
         for (int i = 0; i < taskList.Length; i++)
         {
-            string treeId = "tree_" + taskList[i].taskName.ToLower();
-            string treeCompleted = PlayerPrefsEncrypted.GetDecryptedValue(treeId);
+            string treeKey = "tree_" + taskList[i].taskName.ToLower();
+            string treeCompleted = PlayerPrefsEncrypted.GetDecryptedValue(treeKey);
 
 
             // A missing entry reads as false, since only "true" counts.
@@ -1174,9 +1174,9 @@ public class GameManager : MonoBehaviour
             {
                 // Load var
 
-                string taskId = taskList[i].tasks[k].displayName.ToLower();
-                string tasknNmFormated = "task_" + taskId.Replace(" ", "_").ToLower();
-                string taskData = PlayerPrefsEncrypted.GetDecryptedValue(tasknNmFormated);
+                string taskName = taskList[i].tasks[k].displayName.ToLower();
+                string taskKey = "task_" + taskName.Replace(" ", "_").ToLower();
+                string taskData = PlayerPrefsEncrypted.GetDecryptedValue(taskKey);
 
                 // A missing save entry splits into a single element, so a task added after the
                 // save was written fails at loadVars[1].
@@ -1193,7 +1193,7 @@ public class GameManager : MonoBehaviour
                     attentionBadge.SetActive(true);
                 }
 
-                PlayerPrefsEncrypted.SetEncryptedValue(tasknNmFormated, taskData);
+                PlayerPrefsEncrypted.SetEncryptedValue(taskKey, taskData);
             }
         }
     }

@@ -106,7 +106,7 @@ public class GameManager : MonoBehaviour
     private bool gameStarted;
     private Vector3 vaseOutPos = new Vector3(0f, 3.1f, 0f);
     private float lastTimeScale = 1f;
-    private bool dirC;
+    private bool movingRight;
 
     // Shop Vars
     private float atmThic = 2.75f;
@@ -132,10 +132,10 @@ public class GameManager : MonoBehaviour
 
         curCoins = PlayerPrefsEncrypted.GetDecryptedInt("Total_Coins");
         string noVase = PlayerPrefsEncrypted.GetDecryptedValue("Destr_set");
-        int soundenbl = PlayerPrefsEncrypted.GetDecryptedInt("Sound_setting");
+        int soundSetting = PlayerPrefsEncrypted.GetDecryptedInt("Sound_setting");
 
         // Set sound
-        if(soundenbl == 0)
+        if(soundSetting == 0)
         {
             soundEnabled = true;
             soundButton.sprite = soundButtons[0];
@@ -267,12 +267,12 @@ public class GameManager : MonoBehaviour
 
                 // Horizontal move
                 if (vaseOutPos.x >= outlineAmplitude)
-                    dirC = false;
+                    movingRight = false;
 
                 if (vaseOutPos.x <= -outlineAmplitude)
-                    dirC = true;
+                    movingRight = true;
 
-                if (dirC)
+                if (movingRight)
                 {
                     vaseOutPos.x += Time.deltaTime * outlineSpeed;
                 }
@@ -526,20 +526,20 @@ public class GameManager : MonoBehaviour
     public void EnableSound()
     {
         soundEnabled = !soundEnabled;
-        int stn = 0;
+        int soundSetting = 0;
         if (soundEnabled)
         {
             soundButton.sprite = soundButtons[0];
-            stn = 0;
+            soundSetting = 0;
             AudioListener.volume = 1f;
         }
         else
         {
             soundButton.sprite = soundButtons[1];
-            stn = 1;
+            soundSetting = 1;
             AudioListener.volume = 0f;
         }
-        PlayerPrefsEncrypted.SetEncryptedValue("Sound_setting", stn.ToString());
+        PlayerPrefsEncrypted.SetEncryptedValue("Sound_setting", soundSetting.ToString());
     }
 
     /// <summary>
@@ -632,13 +632,13 @@ public class GameManager : MonoBehaviour
     public void RewardUserVid(int am, string tp)
     {
         Debug.Log("User rewarded with: " + am + " " + tp);
-        int amtd = Random.Range(50, 100);
-        curCoins += amtd;
+        int rewardCoins = Random.Range(50, 100);
+        curCoins += rewardCoins;
         PlayerPrefsEncrypted.SetEncryptedValue("Total_Coins", curCoins.ToString());
         coinsText.text = curCoins.ToString();
 
         videoRewardPanel.SetActive(true);
-        videoRewardText.text = "+" + amtd;
+        videoRewardText.text = "+" + rewardCoins;
     }
 
     /// <summary>

@@ -925,8 +925,7 @@ public class GameManager : MonoBehaviour
         AddNewRandomTask(createdTasks, id); // Add new random task
         SaveTasks();
 
-        string newTasks = PlayerPrefsEncrypted.GetDecryptedValue("Current_Tasks");
-        BuildTasksMenu(newTasks); // Rebuild menu
+        BuildTasksMenu(PlayerPrefsEncrypted.GetDecryptedValue("Current_Tasks")); // Rebuild menu
     }
 
     /// <summary>

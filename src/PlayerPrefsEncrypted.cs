@@ -45,8 +45,8 @@ public static class PlayerPrefsEncrypted
         using (Aes aes = Aes.Create())
         {
             aes.Key = key;
-            byte[] iv = saved.AsSpan(0, 16).ToArray();
-            return Encoding.UTF8.GetString(aes.DecryptCbc(saved.AsSpan(16), iv));
+            byte[] iv = saved.AsSpan(0, aes.IV.Length).ToArray();
+            return Encoding.UTF8.GetString(aes.DecryptCbc(saved.AsSpan(aes.IV.Length), iv));
         }
     }
 

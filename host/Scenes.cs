@@ -86,7 +86,7 @@ public static class Scenes
         gm.attentionBadge = Label("attentionBadge", gm.mainMenuPanel, "!", false).gameObject;
         gm.allTasksCompleted = Label("allTasksCompleted", gm.mainMenuPanel, "All tasks completed!", false).gameObject;
         gm.taskDisplay = new GameManager.TaskDisplay[3];
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < gm.taskDisplay.Length; i++)
         {
             GameManager.TaskDisplay slot = gm.taskDisplay[i] = new GameManager.TaskDisplay();
             // A slot's row hangs under its label, shown once the tasks menu is built

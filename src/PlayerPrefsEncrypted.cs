@@ -45,8 +45,9 @@ public static class PlayerPrefsEncrypted
         using (Aes aes = Aes.Create())
         {
             aes.Key = key;
-            byte[] iv = saved.AsSpan(0, aes.IV.Length).ToArray();
-            return Encoding.UTF8.GetString(aes.DecryptCbc(saved.AsSpan(aes.IV.Length), iv));
+            // The IV is one AES block long
+            int ivLength = aes.BlockSize / 8;
+            return Encoding.UTF8.GetString(aes.DecryptCbc(saved.AsSpan(ivLength), saved.AsSpan(0, ivLength)));
         }
     }
 
